@@ -25,7 +25,7 @@ namespace GarneNor
     public const string PluginName = "GarneNor";
     public const string PluginVersion = "1.0.9";
     /// <summary>
-    /// The GUID is also the Harmony ID, so UnpatchSelf in OnDestroy removes only these patches.
+    /// The GUID is also the Harmony ID, so UnpatchAll with it in OnDestroy removes only these patches.
     /// </summary>
     private readonly Harmony harmony = new Harmony(PluginGUID);
     public static AssetBundle assetBundle;
@@ -116,7 +116,7 @@ namespace GarneNor
     
     private void OnDestroy()
     {
-      harmony.UnpatchSelf();
+      harmony.UnpatchAll(harmony.Id);
     }
     /// <summary>
     /// ObjectDB counts as populated only when it has items and recipes and the "Amber" item

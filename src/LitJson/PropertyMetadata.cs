@@ -1,0 +1,9 @@
+namespace LitJson
+{
+	/// <summary>
+	/// ObjectMetadata names this type, which the LitJson package keeps internal.
+	/// </summary>
+	internal struct PropertyMetadata
+	{
+	}
+}
