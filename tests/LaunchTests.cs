@@ -42,12 +42,12 @@ public class LaunchTests
   }
 
   [Fact]
-  public void SyncedValueRebuildsDefinitionsAndSkipsAnEmptyFile()
+  public void SyncedValueRebuildsDefinitionsAndSkipsAnEmptyOrMalformedFile()
   {
     Dictionary<string, string> local = Launch.jsonLoader.jsonData.Value;
     try
     {
-      Launch.jsonLoader.jsonData.Value = new Dictionary<string, string> { ["a.json"] = "{\"prefabName\": \"piece_chest_trough_bal\"}", ["b.json"] = "" };
+      Launch.jsonLoader.jsonData.Value = new Dictionary<string, string> { ["a.json"] = "{\"prefabName\": \"piece_chest_trough_bal\"}", ["b.json"] = "", ["c.json"] = "{\"prefabName\": " };
       Assert.Equal("piece_chest_trough_bal", Assert.Single(Launch.jsonLoader.containerJson).prefabName);
     }
     finally

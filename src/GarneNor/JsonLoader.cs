@@ -51,7 +51,10 @@ namespace GarneNor
             int count = 0;
             foreach (var file in jsonData.Value)
             {   
-                var deserialize = JsonMapper.ToObject<ContainerData>(file.Value);
+                ContainerData deserialize = null;
+                // Malformed JSON throws; such a file takes the failed branch like one that maps to nothing.
+                try { deserialize = JsonMapper.ToObject<ContainerData>(file.Value); }
+                catch (JsonException) { }
                 if ( deserialize != null)
                 {
                     containerJson.Add(deserialize);
