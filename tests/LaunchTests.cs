@@ -108,14 +108,23 @@ public class LaunchTests
   }
 
   [Fact]
-  public void OnlyTheFirstRespawnOfAGameReappliesTheEntries()
+  public void OnlyTheFirstRespawnOfAGameReappliesTheEntriesAndSkipsAPieceWithNone()
   {
     Piece piece = Launch.trough.GetComponent<Piece>();
     piece.m_name = "edited";
     Example.game.RequestRespawn(0);
     Assert.Equal("edited", piece.m_name);
 
-    Example.Add<Game>("_Game").RequestRespawn(0);
+    ContainerData barrel = Launch.getFurnitureData("piece_chest_barrel_bal");
+    Launch.jsonLoader.containerJson.Remove(barrel);
+    try
+    {
+      Example.Add<Game>("_Game").RequestRespawn(0);
+    }
+    finally
+    {
+      Launch.jsonLoader.containerJson.Add(barrel);
+    }
     Assert.Equal("Trough", piece.m_name);
   }
 

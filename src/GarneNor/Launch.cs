@@ -216,14 +216,14 @@ namespace GarneNor
     }
     /// <summary>
     /// Applies the same edits as CreateRecipe to the copy already registered in ZNetScene, but
-    /// looks the station up among ZNetScene prefabs. getFurnitureData returns null for a prefab
-    /// with no JSON entry.
+    /// looks the station up among ZNetScene prefabs. A prefab with no JSON entry (getFurnitureData
+    /// returns null) is left as it is, like one with no recipe.
     /// </summary>
     public static void EditRecipe(GameObject prefab,ContainerData furnitureData)
     {
-        if (furnitureData.recipe == null)
+        if (furnitureData?.recipe == null)
       {
-        Debug.LogWarning("GARNENOR: No Recipe Data for: " + furnitureData.inGameName);
+        Debug.LogWarning("GARNENOR: No Recipe Data for: " + (furnitureData?.inGameName ?? prefab.name));
         return;
       }
 
