@@ -70,7 +70,7 @@ namespace GarneNor
 
       private bool validate()
     {
-      if (container == null && znet.IsValid() == false)
+      if (container == null || znet.IsValid() == false)
       {
         Debug.LogWarning("I did not pass Validation");
         return false;
