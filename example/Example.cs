@@ -87,8 +87,8 @@ public static class Example
 
     Items(Launch.barrel).Add(Item("RawMeat"));
     Items(Launch.shelf).AddRange(new[] { Item("MeadHealthMinor"), Item("MeadStaminaMinor"), Item("MeadPoisonResist") });
-    Items(Launch.shed).AddRange(new[] { Item("Wood"), Item("FineWood"), Item("RoundLog") });
-    Print(Launch.barrel, Launch.shelf, Launch.shed);
+    Items(Launch.woodshed).AddRange(new[] { Item("Wood"), Item("FineWood"), Item("RoundLog") });
+    Print(Launch.barrel, Launch.shelf, Launch.woodshed);
     Items(Launch.barrel)[0] = Item("Carrot");
     Print(Launch.barrel);
     Items(Launch.barrel).Clear();

@@ -28,7 +28,7 @@ public class LaunchTests
     Assert.NotNull(Launch.barrel.GetComponent<TopFood>());
     Assert.NotNull(Launch.seedbasket.GetComponent<TopFood>());
     Assert.NotNull(Launch.shelf.GetComponent<TopPotion>());
-    Assert.Equal(new[] { 28, 24, 3, 24 }, new[] { Launch.shed, Launch.basket, Launch.trough, Launch.locker }.Select(p => p.GetComponent<TopContainer>().slotAmount));
+    Assert.Equal(new[] { 28, 24, 3, 24 }, new[] { Launch.woodshed, Launch.rockshed, Launch.trough, Launch.metalshed }.Select(p => p.GetComponent<TopContainer>().slotAmount));
     Assert.Equal(4, Harmony.GetAllPatchedMethods().Count());
     try
     {
@@ -87,7 +87,7 @@ public class LaunchTests
   {
     foreach (GameObject effect in Launch.prefabs.SelectMany(Example.Effects))
       Assert.Same(Example.scene.m_prefabs.Find(p => p.name == effect.name) ?? effect, effect);
-    Assert.Equal("sfx_metal_blocked", Example.Effects(Launch.locker).Last().name);
+    Assert.Equal("sfx_metal_blocked", Example.Effects(Launch.metalshed).Last().name);
   }
 
   [Fact]

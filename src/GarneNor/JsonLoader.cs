@@ -20,7 +20,7 @@ namespace GarneNor
 
     public void loadJson()
         {
-          LoadArmorFiles();
+          LoadContainerFiles();
             
         }
         private string[] jsonFilePath(string folderName, string extension)
@@ -34,7 +34,7 @@ namespace GarneNor
             Debug.Log( folderName + " Json Files Found: " + jsonFiles.Length);
             return jsonFiles;
         }
-        private void LoadArmorFiles()
+        private void LoadContainerFiles()
         {
             // The handler is attached before the local value is assigned, so both that assignment
             // and later server values rebuild containerJson.

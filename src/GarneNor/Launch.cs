@@ -40,10 +40,10 @@ namespace GarneNor
     public static GameObject barrel;
     public static GameObject seedbasket;
     public static GameObject shelf;
-    public static GameObject shed;
-    public static GameObject basket;
+    public static GameObject woodshed;
+    public static GameObject rockshed;
     public static GameObject trough;
-    public static GameObject locker;
+    public static GameObject metalshed;
     public static FxReplacment fxReplacment = new FxReplacment();
     // Json Loader
     public static JsonLoader jsonLoader = new JsonLoader();
@@ -85,33 +85,33 @@ namespace GarneNor
     /// </summary>
     private void loadAssets()
     {
-      string pw = "Assets/Custom/Containers/Prefabs/";
-      barrel = assetBundle.LoadAsset<GameObject>(pw + "piece_chest_barrel_bal.prefab");
+      string prefabFolder = "Assets/Custom/Containers/Prefabs/";
+      barrel = assetBundle.LoadAsset<GameObject>(prefabFolder + "piece_chest_barrel_bal.prefab");
       barrel.AddComponent<TopFood>();
       prefabs.Add(barrel);
-      seedbasket =  assetBundle.LoadAsset<GameObject>(pw + "piece_chest_seedbasket_bal.prefab");
+      seedbasket =  assetBundle.LoadAsset<GameObject>(prefabFolder + "piece_chest_seedbasket_bal.prefab");
       seedbasket.AddComponent<TopFood>();
       prefabs.Add(seedbasket);
-      shelf = assetBundle.LoadAsset<GameObject>(pw + "piece_chest_shelf_bal.prefab");
+      shelf = assetBundle.LoadAsset<GameObject>(prefabFolder + "piece_chest_shelf_bal.prefab");
       shelf.AddComponent<TopPotion>();
       prefabs.Add(shelf);
-      shed = assetBundle.LoadAsset<GameObject>(pw + "piece_chest_woodshed_bal.prefab");
+      woodshed = assetBundle.LoadAsset<GameObject>(prefabFolder + "piece_chest_woodshed_bal.prefab");
       // The count is set on the prefab, so every placed copy starts with 28.
-      TopContainer shedContainer = shed.AddComponent<TopContainer>();
-      shedContainer.slotAmount = 28;
-      prefabs.Add(shed);
-      basket = assetBundle.LoadAsset<GameObject>(pw + "piece_chest_rockshed_bal.prefab");
-      TopContainer basketTop = basket.AddComponent<TopContainer>();
-      basketTop.slotAmount = 24;
-      prefabs.Add(basket);
-      trough = assetBundle.LoadAsset<GameObject>(pw + "piece_chest_trough_bal.prefab");
+      TopContainer woodshedTop = woodshed.AddComponent<TopContainer>();
+      woodshedTop.slotAmount = 28;
+      prefabs.Add(woodshed);
+      rockshed = assetBundle.LoadAsset<GameObject>(prefabFolder + "piece_chest_rockshed_bal.prefab");
+      TopContainer rockshedTop = rockshed.AddComponent<TopContainer>();
+      rockshedTop.slotAmount = 24;
+      prefabs.Add(rockshed);
+      trough = assetBundle.LoadAsset<GameObject>(prefabFolder + "piece_chest_trough_bal.prefab");
       TopContainer troughTop = trough.AddComponent<TopContainer>();
       troughTop.slotAmount = 3;
       prefabs.Add(trough);
-      locker = assetBundle.LoadAsset<GameObject>(pw + "piece_chest_metalshed_bal.prefab");
-      TopContainer lockerTop = locker.AddComponent<TopContainer>();
-      lockerTop.slotAmount = 24;
-      prefabs.Add(locker);
+      metalshed = assetBundle.LoadAsset<GameObject>(prefabFolder + "piece_chest_metalshed_bal.prefab");
+      TopContainer metalshedTop = metalshed.AddComponent<TopContainer>();
+      metalshedTop.slotAmount = 24;
+      prefabs.Add(metalshed);
     }
     
     private void OnDestroy()
@@ -153,10 +153,10 @@ namespace GarneNor
     }
     public static CraftingStation FindStation(List<GameObject> list, string name)
     {
-      GameObject furnitureComponent = FindItem(list, name);
-      if (furnitureComponent != null)
+      GameObject stationPrefab = FindItem(list, name);
+      if (stationPrefab != null)
       {
-        return furnitureComponent.GetComponent<CraftingStation>();
+        return stationPrefab.GetComponent<CraftingStation>();
       }
       return null;
     }
@@ -227,13 +227,13 @@ namespace GarneNor
         return;
       }
 
-      Piece castedItem = prefab.GetComponent<Piece>();
+      Piece piece = prefab.GetComponent<Piece>();
       // A missing or empty name or description keeps the prefab's own text. The Container name is
       // set too, so the opened chest shows the same label.
       if (furnitureData.inGameName != null && furnitureData.inGameName != "")
       {
-        castedItem.m_name = furnitureData.inGameName;
-       Container container  = castedItem.GetComponent<Container>();
+        piece.m_name = furnitureData.inGameName;
+       Container container  = piece.GetComponent<Container>();
         if (container != null)
         {
             container.m_name = furnitureData.inGameName;
@@ -242,11 +242,11 @@ namespace GarneNor
 
       if (furnitureData.description != null && furnitureData.description != "")
       {
-        castedItem.m_description = furnitureData.description;
+        piece.m_description = furnitureData.description;
       }
        
-        castedItem.m_craftingStation = FindStation(ZNetScene.instance.m_prefabs, furnitureData.recipe.craftingStation);
-        castedItem.m_resources = Requirements(furnitureData.recipe); 
+        piece.m_craftingStation = FindStation(ZNetScene.instance.m_prefabs, furnitureData.recipe.craftingStation);
+        piece.m_resources = Requirements(furnitureData.recipe); 
     }
     /// <summary>
     /// Returns the first entry whose prefabName matches, or null.
@@ -263,11 +263,11 @@ namespace GarneNor
         return;
       }
 
-      Piece item = furnitureData.prefab.GetComponent<Piece>();
+      Piece piece = furnitureData.prefab.GetComponent<Piece>();
       if (furnitureData.inGameName != null && furnitureData.inGameName != "")
       {
-        item.m_name = furnitureData.inGameName;
-        Container container = item.GetComponent<Container>();
+        piece.m_name = furnitureData.inGameName;
+        Container container = piece.GetComponent<Container>();
         if (container != null)
         {
             container.m_name = furnitureData.inGameName;
@@ -276,17 +276,17 @@ namespace GarneNor
 
       if (furnitureData.description != null && furnitureData.description != "")
       {
-        item.m_description = furnitureData.description;
+        piece.m_description = furnitureData.description;
       }
 
-      item.m_craftingStation = station;
-      item.m_resources = Requirements(furnitureData.recipe);
+      piece.m_craftingStation = station;
+      piece.m_resources = Requirements(furnitureData.recipe);
     }
     /// <summary>
     /// Runs before ZNetScene.Awake so the bundled prefabs are already in m_prefabs when Awake runs.
     /// </summary>
     [HarmonyPatch(typeof (ZNetScene), "Awake")]
-    public static class ZNetScene_Awake_Path
+    public static class ZNetScene_Awake_Patch
     {
       public static void Prefix(ZNetScene __instance)
       {
@@ -342,7 +342,7 @@ namespace GarneNor
     /// there.
     /// </summary>
     [HarmonyPatch(typeof (ObjectDB), "CopyOtherDB")]
-    public static class Object_CopyOtherDB_Path
+    public static class ObjectDB_CopyOtherDB_Patch
     {
       public static void Postfix()
         {
@@ -378,11 +378,11 @@ namespace GarneNor
     /// Clearing the flag on every Game.Awake makes the respawn pass run once per game session.
     /// </summary>
     [HarmonyPatch(typeof (Game), "Awake")]
-    public static class Game_Awake_Path
+    public static class Game_Awake_Patch
     {
       public static void Prefix()
       {
-        Launch.Object_Awake_Path.hasSpawned = false;
+        Launch.Game_RequestRespawn_Patch.hasSpawned = false;
       }
     }
     /// <summary>
@@ -390,7 +390,7 @@ namespace GarneNor
     /// ZNetScene.instance must exist by then.
     /// </summary>
     [HarmonyPatch(typeof (Game), "RequestRespawn")]
-    public static class Object_Awake_Path
+    public static class Game_RequestRespawn_Patch
     {
       public static bool hasSpawned;
       public static void Postfix()
