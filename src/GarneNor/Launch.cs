@@ -124,7 +124,7 @@ namespace GarneNor
     /// </summary>
     private static bool IsObjectDBValid()
     {
-      return ObjectDB.instance != null && ObjectDB.instance.m_items.Count != 0 && ObjectDB.instance.m_recipes.Count != 0 && (UnityEngine.Object) ObjectDB.instance.GetItemPrefab("Amber") != (UnityEngine.Object) null;
+      return ObjectDB.instance != null && ObjectDB.instance.m_items.Count != 0 && ObjectDB.instance.m_recipes.Count != 0 && ObjectDB.instance.GetItemPrefab("Amber") != null;
     }
         /// <summary>
         /// Single throws unless exactly one embedded resource name ends with filename.

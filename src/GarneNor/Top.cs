@@ -113,8 +113,7 @@ namespace GarneNor
         
         return;
       }
-      List<ItemDrop.ItemData> itemDatas = new List<ItemDrop.ItemData>(); 
-      itemDatas = inventory.GetAllItems();
+      List<ItemDrop.ItemData> itemDatas = inventory.GetAllItems();
        if(itemDatas == null)
       {
         
@@ -146,8 +145,8 @@ namespace GarneNor
         int index = 1;
         foreach (ItemDrop.ItemData itemData in itemDatas)
         {
-          int z = amount - index;
-          checkSlot(shelfSlots[amount-index], itemData.m_dropPrefab.name, z);
+          int reverseIndex = amount - index;
+          checkSlot(shelfSlots[reverseIndex], itemData.m_dropPrefab.name, reverseIndex);
           index++;
         }
       }
@@ -287,8 +286,7 @@ public class TopFood : UnityEngine.MonoBehaviour
       if (inventory == null || !znet.IsValid())
       {return;}
 
-      List<ItemDrop.ItemData> itemDatas = new List<ItemDrop.ItemData>(); 
-      itemDatas = inventory.GetAllItems();
+      List<ItemDrop.ItemData> itemDatas = inventory.GetAllItems();
       // An empty container hides the mesh and clears the name, so the next item is shown again.
       if (itemDatas == null || itemDatas.Count() ==0)
       {

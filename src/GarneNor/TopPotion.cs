@@ -131,8 +131,7 @@ namespace GarneNor
                 return;
             }
 
-            var allItems = new List<ItemDrop.ItemData>();
-            allItems = inventory.GetAllItems();
+            var allItems = inventory.GetAllItems();
             if (allItems == null)
             {
                 return;
@@ -162,7 +161,7 @@ namespace GarneNor
                     // Items fill slots in reverse. With three items, the first goes to
                     // potionslot-3 and the last to potionslot-1.
                     int reverseIndex = totalItemNumber - index;
-                    checkSlot(shelfSlots[totalItemNumber - index], item.m_dropPrefab.name, reverseIndex);
+                    checkSlot(shelfSlots[reverseIndex], item.m_dropPrefab.name, reverseIndex);
                     index++;
                 }
             }
